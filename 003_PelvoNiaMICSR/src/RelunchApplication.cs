@@ -1,0 +1,96 @@
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Security.Principal;
+
+namespace PelvoNia.MICSR
+{
+    /// <summary>
+    /// Restarts the current executable with elevated rights when it lacks them: through the "runas"
+    /// verb on Windows, through sudo elsewhere.
+    /// </summary>
+    public class RelunchApplication
+    {
+  
+        [DllImport("libc", EntryPoint = "geteuid")]
+        public static extern uint geteui();
+
+        public static void RunAsAdministrator(string[] args)
+        {
+            // When not elevated, the current process exits with code 0 after starting the elevated
+            // copy, even if that start failed.
+            if (!isElevated())
+            {
+                RelunchAsAdmin(args);
+                Environment.Exit(0);
+            }
+        }
+        static bool isElevated() {
+
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+            {
+                // IsInRole reflects the current token, so a non-elevated admin account under UAC
+                // still counts as not elevated here.
+                WindowsPrincipal windows = new(WindowsIdentity.GetCurrent());
+                return windows.IsInRole(WindowsBuiltInRole.Administrator);
+            }
+            else
+            {
+                // The user-name check runs first; the native call is reached only when the name is
+                // not "root".
+                return Environment.UserName == "root" || geteui() == 0;
+            }
+        }
+        static void RelunchAsAdmin(string[] args)
+        {
+            if(RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+            {
+               RelunchWindow(args);
+            }
+            else
+            {
+                RelunchUnix(args);
+            }
+        }
+        static void RelunchWindow(string[] args)
+        {
+            // The "runas" verb only takes effect with UseShellExecute set to true.
+            ProcessStartInfo startInfo = new()
+            {
+                FileName = Environment.ProcessPath,
+                Arguments = string.Join(" ", args),
+                Verb = "runas", 
+                UseShellExecute = true
+            };
+            try
+            {
+                Process.Start(startInfo);
+            }
+            catch (Exception e)
+            {
+                // Errors are handed to the handler rather than rethrown; a declined elevation
+                // prompt ends up here.
+                ProcessHandler.Process(e.Message);
+            }
+        }
+        static void RelunchUnix(string[] args)
+        {
+            // sudo gets the executable path and the arguments as one unquoted string.
+            ProcessStartInfo startInfo = new()
+            {
+                FileName = "sudo",
+                Arguments = Environment.ProcessPath + " " + string.Join(" ", args),
+                UseShellExecute = false
+            };
+            try
+            {
+                Process.Start(startInfo);
+            }
+            catch (Exception e)
+            {
+                ProcessHandler.Process(e.Message);
+            }
+        }
+    }   
+
+    public delegate void ProcessDelegate(string message);
+}

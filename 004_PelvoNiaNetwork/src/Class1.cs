@@ -1,0 +1,9 @@
+namespace PelvoNia.Network
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class Class1
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SPA_Installer.Model
+{
+    enum PackageEnum
+    {
+        Web,
+        App,
+        Non
+    }
+}

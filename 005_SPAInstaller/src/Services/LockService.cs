@@ -1,0 +1,28 @@
+using System.Threading;
+
+namespace SPA_Installer.Services
+{
+    /// <summary>
+    /// Prevent upgrade process run a second time.
+    /// </summary>
+    public class LockService
+    {
+        Mutex? mutex;
+
+        public bool Acquire()
+        {
+            mutex = new Mutex(
+                true,
+                "SPA_UPDATER_LOCK",
+                out bool createdNew
+            );
+
+            return createdNew;
+        }
+
+        public void Release()
+        {
+            mutex?.ReleaseMutex();
+        }
+    }
+}
