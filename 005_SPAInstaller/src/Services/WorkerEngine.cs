@@ -26,7 +26,7 @@ internal class WorkerEngine
 
     public WorkerEngine(Window window, string manifestUrl)
     {
-        var download = new Downloader(5);
+        IDownloader download = new Downloader(5);
         _manifestService = new(download.HttpClient);
         _downloadService = new(download);
         _window = window;

@@ -1,0 +1,18 @@
+using PelvoNia.Information;
+
+namespace PelvoNia.Tests;
+
+public class InformationTests
+{
+    [Fact]
+    public void NigeriaHasItsStatesWithTheirLgas()
+    {
+        var states = State.AllStates("nigeria").ToList();
+
+        Assert.Equal(NigeriaLgaStore.States.Select(s => s.Name), states.Select(s => s.Name));
+        Assert.Equal(37, states.Count);
+        Assert.Equal(774, states.Sum(s => s.LGA.Count));
+        Assert.Equal(20, states.Single(s => s.Name == "Lagos").LGA.Count);
+        Assert.All(states, s => Assert.Equal("NG", s.CountryCode));
+    }
+}
