@@ -106,9 +106,9 @@ public class Configuration : IConfiguration
 
     public Task LoadPath(string path)
     {    
-        // Only the path changes; content already cached stays in use until it is cleared or
-        // replaced.
+        // The cached content is dropped, so the next use reads the new path.
         this._configurationPath = path;
+        this._configContent = string.Empty;
         return Task.CompletedTask;
     }
 
@@ -144,13 +144,14 @@ public class Configuration : IConfiguration
     }
     /// <summary>
     /// Empty or null content is never written, so a failed or empty result leaves the file
-    /// untouched.
+    /// untouched. What is written becomes the instance's content.
     /// </summary>
     private void WriteToFile(string? content)
     {
         if(!string.IsNullOrEmpty(content))
         {
             File.WriteAllText(_configurationPath, content);
+            _configContent = content;
         }
         
     }
