@@ -41,8 +41,8 @@ public class CertificateManager
             
 
             var sans = new SubjectAlternativeNameBuilder();
-            // The SAN holds only "*.<base domain>", so the bare domain itself is not listed; a
-            // browser checking "example.com" against "*.example.com" does not match.
+            // The SAN holds the base domain and "*.<base domain>", so both "example.com" and its
+            // subdomains match.
             AddDomainSanEntries(sans, domain);  // adds DNS entries only
             req.CertificateExtensions.Add(sans.Build(false));
 
@@ -126,7 +126,8 @@ public class CertificateManager
         // A trailing dot from a fully qualified name would otherwise end up in the SAN.
         baseDomain = baseDomain.TrimEnd('.');
 
-        // Add wildcard root
+        // Add the domain and the wildcard root
+        sanBuilder.AddDnsName(baseDomain);
         sanBuilder.AddDnsName($"*.{baseDomain}");   // wildcard for all subdomains
     }
 
