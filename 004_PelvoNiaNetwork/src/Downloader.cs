@@ -132,26 +132,25 @@ namespace PelvoNia.Network
                     }
 
                     // Only a 206 appends. A server that ignores Range answers 200 with the full
-                    // body, and the file is then recreated rather than appended to.
+                    // body, and the file is then recreated, with progress counted from 0.
                     bool isResume = response.StatusCode == HttpStatusCode.PartialContent;
 
                     using var httpStream = await response.Content.ReadAsStreamAsync();
-                    await SaveToLocalDiskAsync(httpStream, totalBytes, existingLength, fileName, bufferSize, isResume, destination, progress, cancellationToken);
+                    await SaveToLocalDiskAsync(httpStream, totalBytes, isResume ? existingLength : 0, fileName, bufferSize, isResume, destination, progress, cancellationToken);
                     break; // Success
                 }
                 catch (HttpRequestException) when (attempt < maxRetries)
                 {
-                    // The message shows the attempt count before it is incremented, so the first
-                    // retry reads "Attempt 0/N".
-                    progress?.Report(new DownloadProgress { Status = $"Network lag. Retrying in 3s... Attempt {attempt}/{maxRetries}", IsError = true, TotalBytes = totalBytes, BytesReceived = existingLength });
+                    // Attempts are counted from 1, so the first retry reads "Attempt 1/N".
+                    progress?.Report(new DownloadProgress { Status = $"Network lag. Retrying in 3s... Attempt {attempt + 1}/{maxRetries}", IsError = true, TotalBytes = totalBytes, BytesReceived = existingLength });
                     if (File.Exists(destination))
                     {
                         // The next attempt resumes from the bytes already written before the
-                        // failure. The 3 second delay only happens when a partial file exists.
+                        // failure.
                         var info = new FileInfo(destination);
                         existingLength = info.Length;
-                        await Task.Delay(3000);
                     }
+                    await Task.Delay(3000);
                     attempt++;
                 }
             }
