@@ -5,6 +5,17 @@ namespace PelvoNia.Tests;
 public class InformationTests
 {
     [Fact]
+    public void AfricanCountriesHaveTheirCodes()
+    {
+        var countries = Country.AllCountries().ToList();
+
+        Assert.Equal(57, countries.Count);
+        var nigeria = countries.Single(c => c.Name == "NIGERIA");
+        Assert.Equal("NG", nigeria.A2);
+        Assert.Equal("NGA", nigeria.A3);
+    }
+
+    [Fact]
     public void NigeriaHasItsStatesWithTheirLgas()
     {
         var states = State.AllStates("nigeria").ToList();

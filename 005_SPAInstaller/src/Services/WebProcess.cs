@@ -74,7 +74,7 @@ namespace SPA_Installer.Services
             }
         }
 
-        public async void Install()
+        public void Install()
         {
             var oldversion = WebVersion.GetVersion();
 
@@ -110,7 +110,7 @@ namespace SPA_Installer.Services
 
                     _zipService.Extract(WebPath, WebFolder);
 
-                    await Task.Delay(1000);
+                    Thread.Sleep(1000);
 
                     _backupService.RestoreAppSetting(Path.Combine(_folder, "BackupWeb"), WebFolder);
 
@@ -144,7 +144,7 @@ namespace SPA_Installer.Services
                         File.Delete(appZip);
                     }
 
-                    await Task.Delay(1000);
+                    Thread.Sleep(1000);
 
                     File.Move(WebPath, appZip, true);
 
