@@ -53,6 +53,7 @@ public class ConfigurationTests : IDisposable
         await config.AddAsync(new Dictionary<string, object?> { ["B"] = 2, ["C"] = "c" });
 
         Assert.Equal(1, config.Get<int>("A"));
+        Assert.Equal(2, config.Get<int>("B"));
         Assert.Equal("x", Reread<string>("Name"));
         Assert.Equal(1, Reread<int>("A"));
         Assert.Equal(2, Reread<int>("B"));
@@ -67,6 +68,7 @@ public class ConfigurationTests : IDisposable
         config.Add("A", 1);
         config.Update("Name", "y");
         await config.UpdateAsync(new Dictionary<string, object?> { ["Db:Port"] = 2 });
+        Assert.Equal(2, config.Get<int>("Db:Port"));
 
         Assert.Equal(1, Reread<int>("A"));
         Assert.Equal("y", Reread<string>("Name"));
