@@ -54,7 +54,8 @@ public class ApplicationPoolManager
                 {
                     // Stop and start app pool
                     appPool.Stop();
-                    // Start is issued straight after Stop without waiting for the state to settle.
+                    // Start waits until the stop has finished, as a stopping pool cannot be started.
+                    while (appPool.State != ObjectState.Stopped) Thread.Sleep(100);
                     appPool.Start();
                 }
                 else if (appPool.State == ObjectState.Stopped)
@@ -203,13 +204,19 @@ END
 
 
             // --- Ensure Database Exists ---
+            // The files go to the instance's own default data folder, escaped for the literals.
+            string dataPathText;
+            using (SqlCommand cmd = new SqlCommand("SELECT CONVERT(nvarchar(4000), SERVERPROPERTY('InstanceDefaultDataPath'))", conn))
+            {
+                dataPathText = ((string)cmd.ExecuteScalar()).Replace("'", "''");
+            }
             using (SqlCommand cmd = new SqlCommand($@"
 IF NOT EXISTS (SELECT 1 FROM sys.databases WHERE name = N'{databaseText}')
 BEGIN
     CREATE DATABASE [{databaseName}]
 ON PRIMARY (
    NAME = [{databaseName}_Data],
-   FILENAME = 'C:\Program Files\Microsoft SQL Server\MSSQL15.SQLEXPRESS\MSSQL\DATA\{databaseText}.mdf',
+   FILENAME = '{dataPathText}{databaseText}.mdf',
    SIZE = 50MB,
   FILEGROWTH = 10MB
 
@@ -217,7 +224,7 @@ ON PRIMARY (
 LOG ON
 (
  NAME = [{databaseName}_Log],
-   FILENAME = 'C:\Program Files\Microsoft SQL Server\MSSQL15.SQLEXPRESS\MSSQL\DATA\{databaseText}.ldf',
+   FILENAME = '{dataPathText}{databaseText}.ldf',
    SIZE = 20MB,
   FILEGROWTH = 10MB
 
@@ -225,9 +232,8 @@ LOG ON
 END
 ", conn))
             {
-                // The data and log files are put at a fixed instance folder; if that folder does
-                // not exist on this machine, database creation fails. The message is logged even
-                // when the database already existed.
+                // The data and log files are put in the instance's default data folder. The
+                // message is logged even when the database already existed.
                 cmd.ExecuteNonQuery();
                 ProcessHandler.Process("Database  '" + database + "' created.");
             }

@@ -39,8 +39,11 @@ public class HostFileManager
 
             if (parts.Skip(1).Any(d => d.Equals(domain, StringComparison.OrdinalIgnoreCase)))
             {
-                // Update IP
+                // Update IP; the other names on the line keep theirs on a line just before it
+                var others = parts.Skip(1).Where(d => !d.Equals(domain, StringComparison.OrdinalIgnoreCase)).ToArray();
                 lines[i] = entryLine;
+                if (others.Length > 0)
+                    lines.Insert(i++, parts[0] + " " + string.Join(" ", others));
                 domainExists = true;
             }
         }

@@ -53,11 +53,10 @@ namespace PelvoNia.MICSR
         }
         static void RelunchWindow(string[] args)
         {
-            // The "runas" verb only takes effect with UseShellExecute set to true.
-            ProcessStartInfo startInfo = new()
+            // The "runas" verb only takes effect with UseShellExecute set to true. Each argument is
+            // passed whole, quoted where needed; null or empty ones are left out, as before.
+            ProcessStartInfo startInfo = new(Environment.ProcessPath!, args.Where(arg => !string.IsNullOrEmpty(arg)))
             {
-                FileName = Environment.ProcessPath,
-                Arguments = string.Join(" ", args),
                 Verb = "runas", 
                 UseShellExecute = true
             };
@@ -74,11 +73,9 @@ namespace PelvoNia.MICSR
         }
         static void RelunchUnix(string[] args)
         {
-            // sudo gets the executable path and the arguments as one unquoted string.
-            ProcessStartInfo startInfo = new()
+            // sudo gets the executable path and each argument as arguments of their own.
+            ProcessStartInfo startInfo = new("sudo", [Environment.ProcessPath!, .. args.Where(arg => !string.IsNullOrEmpty(arg))])
             {
-                FileName = "sudo",
-                Arguments = Environment.ProcessPath + " " + string.Join(" ", args),
                 UseShellExecute = false
             };
             try

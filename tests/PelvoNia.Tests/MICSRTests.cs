@@ -73,6 +73,10 @@ public class MICSRTests
 
             HostFileManager.AddOrUpdateDomain("SPA.local", "127.0.0.2");
             Assert.Equal(["# comment spa.local", "127.0.0.1 localhost", "127.0.0.2 SPA.local"], File.ReadAllLines(hostsPath));
+
+            File.WriteAllLines(hostsPath, ["127.0.0.1 localhost spa.local"]);
+            HostFileManager.AddOrUpdateDomain("spa.local", "127.0.0.2");
+            Assert.Equal(["127.0.0.1 localhost", "127.0.0.2 spa.local"], File.ReadAllLines(hostsPath));
         }
         finally
         {
