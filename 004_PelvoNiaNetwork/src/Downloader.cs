@@ -94,7 +94,7 @@ namespace PelvoNia.Network
             int maxRetries = _maxRetry;
             int attempt = 0;
             // A maxRetries of 0 or less sends no request at all. Both the 416 path and network
-            // errors count toward the same attempt limit.
+            // errors count toward the same attempt limit, and the last one is thrown.
             while (attempt < maxRetries)
             {
                 try
@@ -113,6 +113,8 @@ namespace PelvoNia.Network
                             File.Delete(destination);
                         existingLength = 0;
                         attempt++;
+                        // The last attempt ends with the 416 as an error, not with a missing file.
+                        if (attempt == maxRetries) response.EnsureSuccessStatusCode();
                         continue;
                     }
 
@@ -139,8 +141,9 @@ namespace PelvoNia.Network
                     await SaveToLocalDiskAsync(httpStream, totalBytes, isResume ? existingLength : 0, fileName, bufferSize, isResume, destination, progress, cancellationToken);
                     break; // Success
                 }
-                catch (HttpRequestException) when (attempt < maxRetries)
+                catch (HttpRequestException) when (attempt < maxRetries - 1)
                 {
+                    // The error of the last attempt is thrown to the caller.
                     // Attempts are counted from 1, so the first retry reads "Attempt 1/N".
                     progress?.Report(new DownloadProgress { Status = $"Network lag. Retrying in 3s... Attempt {attempt + 1}/{maxRetries}", IsError = true, TotalBytes = totalBytes, BytesReceived = existingLength });
                     if (File.Exists(destination))

@@ -39,9 +39,10 @@ namespace PelvoNia.Network
             }
             catch (Exception ex)
             {
-                // Start swallows errors from rule creation and only writes them to the console, so
-                // callers see no exception from that step.
+                // Errors from rule creation are written to the console and thrown on, so callers
+                // know the rule was not added.
                 Console.WriteLine("Error: " + ex.Message);
+                throw;
             }
         }
         /// <summary>

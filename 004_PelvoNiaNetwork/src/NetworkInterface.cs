@@ -16,7 +16,8 @@ namespace PelvoNia.Network
             foreach (var netInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
             {
                 if (netInterface.OperationalStatus == OperationalStatus.Up &&
-                    netInterface.NetworkInterfaceType != NetworkInterfaceType.Loopback
+                    netInterface.NetworkInterfaceType != NetworkInterfaceType.Loopback &&
+                    netInterface.GetIPProperties().GatewayAddresses.Any()
                     )
                 {
                     var ip = netInterface.GetIPProperties().UnicastAddresses

@@ -107,11 +107,14 @@ public class NetworkTests : IDisposable
     {
         using var server = new Server(true);
         File.WriteAllBytes(Destination, new byte[2000]);
+        Assert.Throws<HttpRequestException>(() => new Downloader(1).Download(server.Url + "file.bin", Destination, 100));
+        Assert.False(File.Exists(Destination));
+        File.WriteAllBytes(Destination, new byte[2000]);
 
         new Downloader(2).Download(server.Url + "file.bin", Destination, 100, _progress);
 
         Assert.Equal(Body, File.ReadAllBytes(Destination));
-        Assert.Equal(["bytes=2000-", null], server.Ranges);
+        Assert.Equal(["bytes=2000-", "bytes=2000-", null], server.Ranges);
     }
 
     [Fact]
@@ -129,16 +132,16 @@ public class NetworkTests : IDisposable
     }
 
     [Fact]
-    public async Task ReportsTheRetryAndWaitsWhenTheConnectionIsRefused()
+    public async Task ReportsTheRetryWaitsAndThrowsWhenTheConnectionIsRefused()
     {
         var watch = Stopwatch.StartNew();
 
-        await new Downloader(1).DownloadFromUrlAsync($"http://127.0.0.1:{FreePort()}/file.bin", Destination, 100, _progress);
+        await Assert.ThrowsAsync<HttpRequestException>(() => new Downloader(2).DownloadFromUrlAsync($"http://127.0.0.1:{FreePort()}/file.bin", Destination, 100, _progress));
 
         Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(2.9));
         var report = Assert.Single(_progress.Reports);
         Assert.True(report.IsError);
-        Assert.EndsWith("Attempt 1/1", report.Status);
+        Assert.EndsWith("Attempt 1/2", report.Status);
     }
 
     [Fact]
