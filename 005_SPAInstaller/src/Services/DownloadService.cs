@@ -26,7 +26,7 @@ namespace SPA_Installer.Services
             string destinationPath
         )
         {
-            var download = new Progress<DownloadProgress>(
+            var download = new SyncProgress<DownloadProgress>(
                 p =>
                 {
                     worker.ReportProgress(
@@ -56,6 +56,14 @@ namespace SPA_Installer.Services
                 download,
                 CancellationToken.None
             );
+        }
+
+        /// <summary>
+        /// Reports on the downloading thread, so reports keep their order and end with the download.
+        /// </summary>
+        private sealed class SyncProgress<T>(Action<T> report) : IProgress<T>
+        {
+            public void Report(T value) => report(value);
         }
     }
 }

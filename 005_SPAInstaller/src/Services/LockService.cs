@@ -23,6 +23,8 @@ namespace SPA_Installer.Services
         public void Release()
         {
             mutex?.ReleaseMutex();
+            // The handle is closed, so a later run in this process can create the lock again.
+            mutex?.Dispose();
         }
     }
 }
