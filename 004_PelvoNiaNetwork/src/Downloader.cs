@@ -143,7 +143,6 @@ namespace PelvoNia.Network
                 }
                 catch (HttpRequestException) when (attempt < maxRetries - 1)
                 {
-                    // The error of the last attempt is thrown to the caller.
                     // Attempts are counted from 1, so the first retry reads "Attempt 1/N".
                     progress?.Report(new DownloadProgress { Status = $"Network lag. Retrying in 3s... Attempt {attempt + 1}/{maxRetries}", IsError = true, TotalBytes = totalBytes, BytesReceived = existingLength });
                     if (File.Exists(destination))
