@@ -182,7 +182,7 @@ public class Configuration : IConfiguration
     {
         // Every key is added to the same parentJObject, so entries accumulate; each call returns
         // the full document and only the last one is written.
-        var _configContent = this.ConfigurationContent;
+        var updatedContent = this.ConfigurationContent;
         var parentJObject=JsonObject.Deserialize(ConfigurationContent);
         foreach (var key in keyValues.Keys)
         {
@@ -192,10 +192,10 @@ public class Configuration : IConfiguration
             if(keyValues.TryGetValue(key,out object? objectValue))
             {
                  
-                  _configContent=JsonObject.AddJson<object?>(key,objectValue,parentJObject,ConfigurationContent);
+                  updatedContent=JsonObject.AddJson<object?>(key,objectValue,parentJObject,ConfigurationContent);
             }
         }
-         this.WriteToFile(_configContent);
+         this.WriteToFile(updatedContent);
     }
     public void Update(string key, object value)
     {
@@ -207,7 +207,7 @@ public class Configuration : IConfiguration
 
     public void Update(IDictionary<string, object?> keyValues)
     {
-        var _configContent = this.ConfigurationContent;
+        var updatedContent = this.ConfigurationContent;
         // Updates are applied to one shared object, so the text returned by the last call carries
         // all earlier changes.
         var parentJObject=JsonObject.Deserialize(ConfigurationContent);
@@ -215,11 +215,11 @@ public class Configuration : IConfiguration
         {
             if(keyValues.TryGetValue(key,out object? objectValue))
             {
-                _configContent=JsonObject.UpdateJson<object?>(key,objectValue,parentJObject,"");
+                updatedContent=JsonObject.UpdateJson<object?>(key,objectValue,parentJObject,"");
             }
             
         }
-            this.WriteToFile(_configContent);
+            this.WriteToFile(updatedContent);
 
     }
     public Task AddAsync(string key, object value)

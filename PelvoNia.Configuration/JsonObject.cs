@@ -11,8 +11,7 @@ public static class JsonObject
         {
             throw new ArgumentNullException("The Json content cannot be null or empty");
         }
-        var jobject = JsonConvert.DeserializeObject<JObject>(jsonContent);
-        return jobject;
+        return JsonConvert.DeserializeObject<JObject>(jsonContent);
     }
     internal static string ConstructKey(string key)
     {
