@@ -34,9 +34,7 @@ namespace PelvoNia.Information
 
         private static void Get()
         { 
-            var states = States;
-            var lagos = states.First(s => s.Name == "Lagos").Lgas;
-            foreach (var state in states)
+            foreach (var state in States)
             {
                 Console.WriteLine($"State: {state.Name}");
                 foreach (var lga in state.Lgas)
