@@ -11,8 +11,8 @@ namespace PelvoNia.MICSR
     public class RelunchApplication
     {
   
-        [DllImport("libc", EntryPoint = "geteuid")]
-        public static extern uint geteui();
+        [DllImport("libc")]
+        public static extern uint geteuid();
 
         public static void RunAsAdministrator(string[] args)
         {
@@ -30,28 +30,28 @@ namespace PelvoNia.MICSR
             {
                 // IsInRole reflects the current token, so a non-elevated admin account under UAC
                 // still counts as not elevated here.
-                WindowsPrincipal windows = new(WindowsIdentity.GetCurrent());
-                return windows.IsInRole(WindowsBuiltInRole.Administrator);
+                WindowsPrincipal principal = new(WindowsIdentity.GetCurrent());
+                return principal.IsInRole(WindowsBuiltInRole.Administrator);
             }
             else
             {
                 // The user-name check runs first; the native call is reached only when the name is
                 // not "root".
-                return Environment.UserName == "root" || geteui() == 0;
+                return Environment.UserName == "root" || geteuid() == 0;
             }
         }
         static void RelunchAsAdmin(string[] args)
         {
             if(RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
-               RelunchWindow(args);
+               RelunchWindows(args);
             }
             else
             {
                 RelunchUnix(args);
             }
         }
-        static void RelunchWindow(string[] args)
+        static void RelunchWindows(string[] args)
         {
             // The "runas" verb only takes effect with UseShellExecute set to true. Each argument is
             // passed whole, quoted where needed; null or empty ones are left out, as before.
