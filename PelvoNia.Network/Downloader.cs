@@ -91,11 +91,10 @@ namespace PelvoNia.Network
 
             string fileName = Path.GetFileName(new Uri(url).LocalPath);
 
-            int maxRetries = _maxRetry;
             int attempt = 0;
-            // A maxRetries of 0 or less sends no request at all. Both the 416 path and network
+            // A maxRetry of 0 or less sends no request at all. Both the 416 path and network
             // errors count toward the same attempt limit, and the last one is thrown.
-            while (attempt < maxRetries)
+            while (attempt < _maxRetry)
             {
                 try
                 {
@@ -114,7 +113,7 @@ namespace PelvoNia.Network
                         existingLength = 0;
                         attempt++;
                         // The last attempt ends with the 416 as an error, not with a missing file.
-                        if (attempt == maxRetries) response.EnsureSuccessStatusCode();
+                        if (attempt == _maxRetry) response.EnsureSuccessStatusCode();
                         continue;
                     }
 
@@ -141,16 +140,15 @@ namespace PelvoNia.Network
                     await SaveToLocalDiskAsync(httpStream, totalBytes, isResume ? existingLength : 0, fileName, bufferSize, isResume, destination, progress, cancellationToken);
                     break; // Success
                 }
-                catch (HttpRequestException) when (attempt < maxRetries - 1)
+                catch (HttpRequestException) when (attempt < _maxRetry - 1)
                 {
                     // Attempts are counted from 1, so the first retry reads "Attempt 1/N".
-                    progress?.Report(new DownloadProgress { Status = $"Network lag. Retrying in 3s... Attempt {attempt + 1}/{maxRetries}", IsError = true, TotalBytes = totalBytes, BytesReceived = existingLength });
+                    progress?.Report(new DownloadProgress { Status = $"Network lag. Retrying in 3s... Attempt {attempt + 1}/{_maxRetry}", IsError = true, TotalBytes = totalBytes, BytesReceived = existingLength });
                     if (File.Exists(destination))
                     {
                         // The next attempt resumes from the bytes already written before the
                         // failure.
-                        var info = new FileInfo(destination);
-                        existingLength = info.Length;
+                        existingLength = new FileInfo(destination).Length;
                     }
                     await Task.Delay(3000);
                     attempt++;
@@ -179,19 +177,16 @@ namespace PelvoNia.Network
 
             byte[] buffer = new byte[bufferSize];
 
-            long totalRead = currentLength;
-
             int read;
             while ((read = await stream.ReadAsync(buffer, cancellationToken)) > 0)
             {
                 await fileStream.WriteAsync(buffer.AsMemory(0, read), cancellationToken);
-                totalRead += read;
                 currentLength += read;
                 // Report progress
                 progress?.Report(new DownloadProgress
                 {
                     FileName = fileName,
-                    BytesReceived = totalRead,
+                    BytesReceived = currentLength,
                     TotalBytes = totalLength
                 });
             }

@@ -30,7 +30,7 @@ namespace PelvoNia.Network
             Console.WriteLine("Firewall Engine Started...");
             try
             {
-                // 2. Add or Update
+                // Add or Update
                 if (!string.IsNullOrEmpty(_ipAddress))
                 {
                     Console.WriteLine("Trusted IP Detected: " + _ipAddress);
@@ -53,8 +53,7 @@ namespace PelvoNia.Network
         /// <param name="port">Local TCP port.</param>
         public static void AddFirewall(string ruleName, string ipAddress, int port)
         {
-            FirewallEngine fwe = new FirewallEngine(ruleName, ipAddress, port);
-            fwe.Start();
+            new FirewallEngine(ruleName, ipAddress, port).Start();
         }
     }
 
@@ -80,10 +79,10 @@ namespace PelvoNia.Network
         /// </summary>
         public void AddOrUpdateRule(string name, int port, string remoteIP)
         {
-            // 1. IMPORTANT: Remove existing rule to prevent "Duplicate Rule" errors
+            // IMPORTANT: Remove existing rule to prevent "Duplicate Rule" errors
             RemoveRule(name);
 
-            // 2. Create the Rule Object manually to avoid unreliable COM Type casting
+            // Create the Rule Object manually to avoid unreliable COM Type casting
             Type ruleType = Type.GetTypeFromProgID("HNetCfg.FWRule");
             dynamic rule = Activator.CreateInstance(ruleType);
 

@@ -8,7 +8,7 @@ namespace PelvoNia.Network
     public interface IDownloader
     {
         /// <summary>
-        /// Gets the internal HttpClient performance while great downloading in parallel
+        /// Gets the internal HttpClient, shared for better performance when downloading in parallel
         /// </summary>
         HttpClient HttpClient { get; }
 

@@ -37,8 +37,7 @@ namespace PelvoNia.Network
         public static string? GetHostIPV4Address()
         {
             var host = Dns.GetHostEntry(Dns.GetHostName());
-            var ipv4 = host.AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork)?.ToString();
-            return ipv4;
+            return host.AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork)?.ToString();
         }  
     }
 }
