@@ -9,8 +9,7 @@ public class AppVersion
 {
     public static InstalledApplication GetVersion()
     {
-        var app = WindowsApplicationProvider.GetInstalledApplicationByContain("SPA APP");
-        return app;
+        return WindowsApplicationProvider.GetInstalledApplicationByContain("SPA APP");
     }
 
     /// <summary>
