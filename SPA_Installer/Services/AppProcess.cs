@@ -80,14 +80,13 @@ namespace SPA_Installer.Services
 
         public void Install()
         {
-            var package = PackageInfo.GetPackage(_manifest, PackageEnum.App);
             var oldversion = AppVersion.GetVersion();
 
             if (File.Exists(AppPath))
             {
-                if (package != null
-                    && !string.IsNullOrEmpty(package.Sha256)
-                    && !_hashService.Verify(AppPath, package.Sha256))
+                if (_appPackage != null
+                    && !string.IsNullOrEmpty(_appPackage.Sha256)
+                    && !_hashService.Verify(AppPath, _appPackage.Sha256))
                 {
                     _worker.ReportProgress(0, new UpdateProgress()
                     {
@@ -103,7 +102,7 @@ namespace SPA_Installer.Services
                 {
                     _worker.ReportProgress(0, new UpdateProgress()
                     {
-                        Status = $"Updating SPA APP.exe  v{oldversion.Version} -> v{package?.Version}",
+                        Status = $"Updating SPA APP.exe  v{oldversion.Version} -> v{_appPackage?.Version}",
                         Indeterminate = true
                     });
                 }
@@ -126,7 +125,7 @@ namespace SPA_Installer.Services
 
                 var state = new UpdateState
                 {
-                    Version = package?.Version,
+                    Version = _appPackage?.Version,
                     Status = "Success",
                     Date = DateTime.Now
                 };

@@ -20,13 +20,13 @@ namespace SPA_Installer.Services
 
         public static void DownloadPackage(
             BackgroundWorker worker,
-            DownloadService _downloadService,
+            DownloadService downloadService,
             int bufferSize,
             string packageUrl,
             string destinationPath
         )
         {
-            var download = new SyncProgress<DownloadProgress>(
+            var progress = new SyncProgress<DownloadProgress>(
                 p =>
                 {
                     worker.ReportProgress(
@@ -49,11 +49,11 @@ namespace SPA_Installer.Services
                 packageUrl = Path.Combine(Installation.CurrentFolder, packageUrl.Replace("file://", "", StringComparison.OrdinalIgnoreCase));
             }
 
-            _downloadService._downloader.Download(
+            downloadService._downloader.Download(
                 packageUrl,
                 destinationPath,
                 bufferSize,
-                download,
+                progress,
                 CancellationToken.None
             );
         }

@@ -148,7 +148,7 @@ namespace SPA_Installer.Services
 
                     File.Move(WebPath, appZip, true);
 
-                    if (!File.Exists(Path.Combine(SpaInfo.App, "Web.zip")))
+                    if (!File.Exists(appZip))
                     {
                         throw new Exception("SPA Web can not extracted.");
                     }

@@ -26,9 +26,9 @@ internal class WorkerEngine
 
     public WorkerEngine(Window window, string manifestUrl)
     {
-        IDownloader download = new Downloader(5);
-        _manifestService = new(download.HttpClient);
-        _downloadService = new(download);
+        IDownloader downloader = new Downloader(5);
+        _manifestService = new(downloader.HttpClient);
+        _downloadService = new(downloader);
         _window = window;
         _manifestUrl = manifestUrl;
         _worker = new()
